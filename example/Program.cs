@@ -1,4 +1,4 @@
-// The host's part: BepInEx loads the plug-in, the bundle's prefab is put together, the engine plays.
+// The host's part, done as BepInEx, the bundle's prefab and the engine would.
 using System;
 using System.IO;
 using AK47Beast;
@@ -25,9 +25,9 @@ held.IsHeld = true;
 rifle.Press(held);
 Console.WriteLine($"Paddle pressed: ejected {rifle.Gun.Magazine == null}, magazines ignore each other {Prefab.Ignored(seated, held)}");
 Time.Step(0.25f);
-Console.WriteLine($"0.25 s later: ignore each other {Prefab.Ignored(seated, held)}");
+Console.WriteLine($"0.25 s later: they collide again {!Prefab.Ignored(seated, held)}");
 
-// The bundle's rifle as its prefab is, and what the game and the engine do with it.
+// The bundle's rifle as its prefab is, and what the game and engine do with it.
 public class Prefab
 {
     public readonly BeastAiming Aiming;
@@ -36,18 +36,19 @@ public class Prefab
 
     public Prefab(Transform parent)
     {
-        Aiming = Part(parent, 0f).AddComponent<BeastAiming>();
-        Aiming.Muzzle = Part(Aiming.transform, 0f).transform;
+        Aiming = Part(parent).AddComponent<BeastAiming>();
+        Aiming.Muzzle = Part(Aiming.transform).transform;
         Aiming.ReflexWindow = Part(Aiming.transform, -0.3f).AddComponent<Renderer>().transform;
-        Aiming.SurfaceDot = Part(Aiming.transform, 0f).transform;
+        Aiming.SurfaceDot = Part(Aiming.transform).transform;
         Part(Aiming.transform, 0.05f).AddComponent<Collider>().radius = 0.04f; // muzzle brake
         Gun = Aiming.gameObject.AddComponent<FVRFireArm>();
-        Release = Gun.gameObject.AddComponent<BeastMagazineRelease>();
+        GameObject paddle = Part(Aiming.transform, -0.2f);
+        Release = paddle.AddComponent<BeastMagazineRelease>();
         Release.FireArm = Gun;
-        Release.Joint = Gun.gameObject.AddComponent<HingeJoint>();
+        Release.Joint = paddle.AddComponent<HingeJoint>();
     }
 
-    public static GameObject Part(Transform parent, float z)
+    public static GameObject Part(Transform parent, float z = 0f)
     {
         GameObject part = new("Part");
         part.transform.parent = parent;
@@ -83,7 +84,7 @@ public class Prefab
         Time.Step(0.3f);
     }
 
-    // The magazine pushes the paddle to -20 degrees for a physics frame.
+    // The magazine pushes the paddle to -20 degrees.
     public void Press(FVRFireArmMagazine striker)
     {
         Release.Joint.angle = -20f;

@@ -4,7 +4,7 @@ using EvroNix.AK47BeastPrototype;
 using UnityEngine;
 using Xunit;
 
-// The stand-in's world and clock are static, as a scene is: tests run one at a time.
+// The stand-in's world and clock are static: tests run one at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Tests;
