@@ -10,8 +10,9 @@ namespace UnityEngine;
 public class Object
 {
     internal static readonly List<Object> all = [];
+    private readonly int id = all.Count + 1;
     public Object() { all.Add(this); }
-    public int GetInstanceID() => all.IndexOf(this) + 1;
+    public int GetInstanceID() => id;
 }
 
 public class GameObject : Object
