@@ -89,10 +89,9 @@ namespace AK47Beast
             // ID 0 stands for no seated magazine.
             if (!Cycle.Step(current == null ? 0 : current.GetInstanceID(),
                             Time.time, active, Joint.angle, Threshold)) return;
-            FVRFireArmMagazine incoming = striker;
             // Collisions between the two magazines are turned off before the eject and restored
             // 0.25 s later.
-            List<ColliderPair> pairs = IgnorePair(current, incoming);
+            List<ColliderPair> pairs = IgnorePair(current, striker);
             FireArm.EjectMag(true);
             StartCoroutine(RestorePairs(pairs));
         }
