@@ -183,11 +183,14 @@ public static class Physics
     private static readonly HashSet<(Collider, Collider)> ignored = [];
 
     public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance,
-        int layerMask, QueryTriggerInteraction triggers) =>
-        Object.all.OfType<Collider>().Where(c => Active(c.transform) && (layerMask & 1 << c.gameObject.layer) != 0
+        int layerMask, QueryTriggerInteraction triggers)
+    {
+        Vector3 d = direction.normalized;
+        return Object.all.OfType<Collider>().Where(c => Active(c.transform) && (layerMask & 1 << c.gameObject.layer) != 0
             && !(c.isTrigger && triggers == QueryTriggerInteraction.Ignore))
-        .Select(c => Hit(c, origin, direction.normalized))
-        .Where(hit => hit.distance >= 0f && hit.distance <= maxDistance).ToArray();
+            .Select(c => Hit(c, origin, d))
+            .Where(hit => hit.distance >= 0f && hit.distance <= maxDistance).ToArray();
+    }
 
     public static int RaycastNonAlloc(Vector3 origin, Vector3 direction, RaycastHit[] results,
         float maxDistance, int layerMask, QueryTriggerInteraction triggers)
